@@ -1,14 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using SST.ExtensionMethods;
-using SharedKernel.Global;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using BLL.Workflow._IAppServices.AdministrativeRequests;
-using BLL.Workflow._IManagers.AdministrativeRequests;
 using DAL.Workflow._IRepositories;
 using DAL.Workflow._IRepositories.AdministrativeRequests;
-using DAL.Workflow._IRepositories.Hajj;
 using Models.Workflow.AdministrativeRequests.Dto;
 using Models.Workflow;
 using Models.Workflow.AdministrativeRequests;
@@ -17,7 +13,6 @@ using Microsoft.Azure.Storage;
 using Microsoft.Azure.Storage.File;
 using System.Web;
 using Microsoft.AspNetCore.Http;
-using SST.ExtensionMethods.Paging;
 using DAL.Workflow._IUnitOfWork;
 using Models.Shared;
 
@@ -29,13 +24,13 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
 
     public partial class OverTimeRequestAppService : WFCommonRequestFunctions, IOverTimeRequestAppService, ILogData, ISendMailData
     {
-
+        public OverTimeRequestAppService(IUnitOfWork unitOfWork, int userId, string languageCode) : base(unitOfWork, userId, languageCode) { }
 
         /// <summary>
         /// Returns one page of overtime requests for the grid, filtered by request type, status and
         /// creator, with paging options taken from PagingModel.
         /// </summary>
-        public async Task<SST.ExtensionMethods.Paging.PagingResult<Models.Workflow.AdministrativeRequests.Dto.OverTimeRequestGridDto>> GetGridOverTimeRequestPaging(int RequestTypeID, string ReqStatus, int CreatorUserID, PagingModel PagingModel)
+        public async Task<DALTATO.ExtensionMethods.Paging.PagingResult<Models.Workflow.AdministrativeRequests.Dto.OverTimeRequestGridDto>> GetGridOverTimeRequestPaging(int RequestTypeID, string ReqStatus, int CreatorUserID, PagingModel PagingModel)
         {
             // The filtering and paging are done entirely by the repository reached through the
             // unit of work; this service adds no checks or mapping, so null or empty arguments

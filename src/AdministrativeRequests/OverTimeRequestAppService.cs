@@ -1,7 +1,5 @@
 using AutoMapper;
 using BLL.BasicData.AppServices._HelperServices.Logging;
-using BLL.BasicData.AppServices._IAppServices;
-using BLL.Workflow.AppServices.FirebaseNotifications;
 using BLL.Workflow._IAppServices;
 using BLL.Workflow._IAppServices.AdministrativeRequests;
 using DAL.Workflow;
@@ -10,7 +8,6 @@ using Models.Workflow;
 using Models.Workflow.AdministrativeRequests.Dto;
 using Models.Workflow.AdministrativeRequests.ReqData;
 using SharedKernel._HelperServices.SourceServices;
-using DALTATO.ExtensionMethods.IEnumerableExtensions;
 using DALTATO.ExtensionMethods.PagingIQueryable;
 using DALTATO.ExtensionMethods.StringExtensions;
 using System;
@@ -39,9 +36,9 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
             });
 
             var qry = from menu in dataAccess.Context.Set<Menu>()
-                      join setting in dataAccess.Context.Set<MenuSetting>() on (menu.Id, LanguageCode) equals (setting.MenuId, setting.LanguageCode)
-                      join subSystem in dataAccess.Context.Set<MenuSetting>() on (menu.ParentId.Value, LanguageCode) equals (subSystem.MenuId, subSystem.LanguageCode)
-                      join mainModule in dataAccess.Context.Set<MenuSetting>() on (subSystem.ParentId.Value, LanguageCode) equals (mainModule.MenuId, mainModule.LanguageCode)
+                      join setting in dataAccess.Context.Set<MenuSetting>() on new { MenuId = menu.Id, LanguageCode } equals new { setting.MenuId, setting.LanguageCode }
+                      join subSystem in dataAccess.Context.Set<MenuSetting>() on new { MenuId = menu.ParentId.Value, LanguageCode } equals new { subSystem.MenuId, subSystem.LanguageCode }
+                      join mainModule in dataAccess.Context.Set<MenuSetting>() on new { MenuId = subSystem.ParentId.Value, LanguageCode } equals new { mainModule.MenuId, mainModule.LanguageCode }
                       where menu.SubSubSystemTypeId == SubSubSystems.OverTimeRequest.ToMenuIdentifier()
                       select new { MainModule = mainModule, SubSystem = subSystem, SubSubSystem = setting };
 
@@ -65,11 +62,12 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
                 from benefactor in dataAccess.Context.Set<User>().Where(x => x.Id == employee_.UserId).DefaultIfEmpty()
                 from mainStepSetting in dataAccess.Context.Set<MainProcessRequestStepSetting>().Where(x => x.MainProcessRequestStepId == mainStep.Id && x.LanguageCode == LanguageCode).DefaultIfEmpty()
                 from lou_Request_Violation_ in dataAccess.Context.Set<List_OF_Values>().Where(x => x.Id == request.ViolationTypeId).DefaultIfEmpty()
-                let list_of_MainProcessRequestStepSettings = dataAccess.Context.Set<MainProcessRequestStepSetting>().Where(x => x.MainProcessRequestStepId == mainStep.Id).DefaultIfEmpty()
+                let list_of_MainProcessRequestStepSettings = dataAccess.Context.Set<MainProcessRequestStepSetting>().Where(x => x.MainProcessRequestStepId == mainStep.Id).DefaultIfEmpty().AsEnumerable()
                 from mainStepLookup in list_of_MainProcessRequestStepSettings.Where(x => x.LanguageCode == LanguageCode).DefaultIfEmpty()
                 select new OverTimeRequestGridDto
                 {
                     RequestId = request.Id,
+                    MenuId = request.MenuId,
                     RequestNo = request.RequestNo,
                     RequestDate = request.RequestDate,
                     Name = displayUserName == 0

@@ -31,7 +31,7 @@ namespace BLL.Workflow.AppServices.ProcessSST
                 }
 
                 File.Copy(emptyFilePath, filePath);
-                var connectionString = @"Driver={Microsoft Access Driver (*.mdb, *.accdb)};Dbq=" + filePath + ";";
+                var connectionString = @"Driver={Microsoft Access Driver (*.mdb, *.accdb)};DBQ=" + filePath + ";";
                 var connection = new OdbcConnection(connectionString);
                 connection.Open();
                 // QueryFirstOrDefault gives 0 when the table has no rows, the same value as the
