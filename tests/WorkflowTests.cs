@@ -91,10 +91,14 @@ public class WorkflowTests
     }
 
     [Fact]
-    public void MissingTemplateIsAConflict()
+    public async Task MissingTemplateOrFailingHelperIsAConflict()
     {
-        AppConfiguration.SolutionPhysicalPath = Directory.CreateTempSubdirectory().FullName + "/";
+        var dir = AppConfiguration.SolutionPhysicalPath = Directory.CreateTempSubdirectory().FullName + "/";
         var error = Assert.Throws<ConflictException>(() => new SSTServicesCallAppService().SSTServicesExec(new SSTServicesDto()));
         Assert.Equal(ValidationMessageRes.MsgGeneralError, error.Message);
+        File.Copy(AppContext.BaseDirectory + "Start.od", dir + "Start.od");
+        File.WriteAllText(dir + "SSTServices.exe", "#!/bin/sh\nhead -c 99999 /dev/zero\nexit 3");
+        File.SetUnixFileMode(dir + "SSTServices.exe", UnixFileMode.UserRead | UnixFileMode.UserExecute);
+        await Assert.ThrowsAsync<ConflictException>(() => Task.Run(() => new SSTServicesCallAppService().SSTServicesExec(new SSTServicesDto())).WaitAsync(TimeSpan.FromSeconds(30)));
     }
 }

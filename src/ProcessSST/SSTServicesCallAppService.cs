@@ -32,7 +32,7 @@ namespace BLL.Workflow.AppServices.ProcessSST
 
                 File.Copy(emptyFilePath, filePath);
                 var connectionString = @"Driver={Microsoft Access Driver (*.mdb, *.accdb)};DBQ=" + filePath + ";";
-                var connection = new OdbcConnection(connectionString);
+                using var connection = new OdbcConnection(connectionString);
                 connection.Open();
                 // QueryFirstOrDefault gives 0 when the table has no rows, the same value as the
                 // failure path.
@@ -79,9 +79,14 @@ namespace BLL.Workflow.AppServices.ProcessSST
                 start.CreateNoWindow = true;
                 using (Process process = Process.Start(start))
                 {
-                    process.WaitForExit();
+                    // Both pipes are drained while the helper runs, so a full pipe cannot block it.
+                    var errors = process.StandardError.ReadToEndAsync();
                     String result = process.StandardOutput.ReadToEnd();
-                    string errors = process.StandardError.ReadToEnd();
+                    process.WaitForExit();
+                    if (process.ExitCode != 0)
+                    {
+                        throw new CustomException(errors.Result);
+                    }
                 }
             }
             catch (Exception)
