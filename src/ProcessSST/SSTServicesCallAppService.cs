@@ -81,7 +81,7 @@ namespace BLL.Workflow.AppServices.ProcessSST
                 {
                     // Both pipes are drained while the helper runs, so a full pipe cannot block it.
                     var errors = process.StandardError.ReadToEndAsync();
-                    String result = process.StandardOutput.ReadToEnd();
+                    process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
                     if (process.ExitCode != 0)
                     {
